@@ -1,0 +1,6 @@
+namespace TAF
+{
+	public class ExecutionList
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace TAF
+{
+    using System;
+
+    public interface IExecutionListCreator : IDisposable
+    {
+        void AddRow(TestScenarioRow row);
+    }
+}

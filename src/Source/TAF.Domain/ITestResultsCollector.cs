@@ -1,0 +1,7 @@
+namespace TAF
+{
+    public interface ITestResultsCollector
+    {
+        void AddTestResult(TestResultInfo testResultInfo);
+    }
+}

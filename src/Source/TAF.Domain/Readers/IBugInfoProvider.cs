@@ -1,0 +1,7 @@
+namespace TAF.Readers
+{
+    public interface IBugInfoProvider
+    {
+        BugInfo[] GetBugsInfo(string testCaseID);
+    }
+}

@@ -1,0 +1,7 @@
+namespace TAF.Readers
+{
+    public interface ITestDataPool
+    {
+        void Add(string testDataFile);
+    }
+}

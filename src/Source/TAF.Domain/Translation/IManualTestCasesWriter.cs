@@ -1,0 +1,11 @@
+namespace TAF.Translation
+{
+    public interface IManualTestCasesWriter
+    {
+        string File { set; }
+
+        void Close();
+
+        bool Write(ManualTestCaseInfo testCaseInfo);
+    }
+}

@@ -1,0 +1,11 @@
+namespace TAF.UI
+{
+    public class UIManager
+    {
+        public static void Start()
+        {
+            MainForm mainForm = new MainForm();
+            mainForm.ShowDialog();
+        }
+    }
+}

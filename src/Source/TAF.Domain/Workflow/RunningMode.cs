@@ -1,0 +1,9 @@
+namespace TAF.Workflow
+{
+    public enum RunningMode
+    {
+        Console,
+        Help,
+        UI
+    }
+}

@@ -1,0 +1,10 @@
+namespace TAF.Running
+{
+    public enum ExecutionStatus
+    {
+        Passed,
+        Failed,
+        Error,
+        NotExecuted
+    }
+}

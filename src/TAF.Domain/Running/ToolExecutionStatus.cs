@@ -1,0 +1,9 @@
+namespace TAF.Running
+{
+    public enum ToolExecutionStatus
+    {
+        NotRun,
+        Finished,
+        Aborted
+    }
+}

@@ -1,0 +1,10 @@
+namespace TAF.Reporting
+{
+    public class SummaryRow
+    {
+        public string Details;
+        public string Status;
+
+    }
+
+}
