@@ -212,7 +212,7 @@ namespace TAF.Reporting
 				newLogFileName = newLogFileName.Replace(f.Extension, "");
 				newLogFileName = newLogFileName + postfix + f.Extension;
 				f = new FileInfo(newLogFileName);
-				newLogFileName = testResultDir + "\\" + f.Name;
+				newLogFileName = Path.Combine(testResultDir, f.Name);
 				if (File.Exists(newLogFileName))
 				{
 					string archivedLog = FileManager.GetArchivedFileName(newLogFileName, testResultDir);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Collections.Specialized;
 using TAF.Reporting;
-using TAF.AutomationTools;
 using TAF.Readers;
 using TAF.Translation;
 using TAF.Utilities;
@@ -40,7 +39,7 @@ namespace TAF.Running
         public TestExecuter(string testResultsDirectory)
         {
             TestResultsDirectory = testResultsDirectory;
-            ConfigurationsDirectory = Directory.GetCurrentDirectory() + "\\Configurations";           
+            ConfigurationsDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Configurations");           
         }   
 
         // Sets configuration according to the test info
@@ -133,7 +132,7 @@ namespace TAF.Running
                 PathToTestScenario = testInfo.ScenarioName;                 
                 if (Parameters["TestScenariosDirectory"] != null && Parameters["TestScenariosDirectory"] != "")
                 {
-                    PathToTestScenario = Parameters["TestScenariosDirectory"] + "\\" + PathToTestScenario;
+                    PathToTestScenario = Path.Combine(Parameters["TestScenariosDirectory"], PathToTestScenario);
                 }
                 CreateExecutionList(PathToTestScenario, ExecutionListFileName);
             }

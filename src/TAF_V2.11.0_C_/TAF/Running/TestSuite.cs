@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TAF.Readers;
-using TAF.AutomationTools;
 using TAF.Reporting;
 
 namespace TAF.Running
