@@ -14,7 +14,9 @@ namespace TAF.Reporting
 			string previousReport = Path.Combine(GetDirectory(resultsDirectory), FileManager.TestResultXml);
 			if (File.Exists(previousReport))
 			{
-				File.Move(previousReport, FileManager.GetArchivedFileName(previousReport, GetDirectory(resultsDirectory)));
+				string archivedReport = FileManager.GetArchivedFileName(previousReport, GetDirectory(resultsDirectory));
+				File.Delete(archivedReport);
+				File.Move(previousReport, archivedReport);
 			}
 		}
 
