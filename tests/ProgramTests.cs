@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -121,15 +122,15 @@ namespace TAF.Tests
 				workspace.Configuration("Main");
 				workspace.Scenario("Keep.xls", "Application\tApp", "Assign\tKept\tremembered", "TestCase\tUses\t1", "Action\tType\t{Kept}");
 				workspace.Scenario("Use.xls", "Application\tApp", "TestCase\tUses\t1", "Action\tType\t{Kept}");
-				workspace.Suite("Keep.xls.suite.xls", "Main\tKeep.xls");
-				workspace.Suite("Use.xls.suite.xls", "Main\tUse.xls");
+				workspace.Suite("KeepSuite.xls", "Main\tKeep.xls");
+				workspace.Suite("UseSuite.xls", "Main\tUse.xls");
 
-				workspace.Run("/TestSuite:Keep.xls.suite.xls");
-				workspace.Run("/TestSuite:Use.xls.suite.xls");
+				workspace.Run("/TestSuite:KeepSuite.xls");
+				workspace.Run("/TestSuite:UseSuite.xls");
 				Assert.Contains("App.Type\tremembered", workspace.Read("ExecutionList.txt"));
 
-				workspace.Run("/TestSuite:Keep.xls.suite.xls");
-				workspace.Run("--DELETEVARIABLES /TestSuite:Use.xls.suite.xls");
+				workspace.Run("/TestSuite:KeepSuite.xls");
+				workspace.Run("--DELETEVARIABLES /TestSuite:UseSuite.xls");
 				Assert.Contains("App.Type\t{Kept}", workspace.Read("ExecutionList.txt"));
 			}
 		}
@@ -162,7 +163,7 @@ namespace TAF.Tests
 			}
 		}
 
-		static System.Collections.Generic.IEnumerable<GridItem> Descendants(GridItem item)
+		static IEnumerable<GridItem> Descendants(GridItem item)
 		{
 			return item.GridItems.Cast<GridItem>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
 		}

@@ -85,15 +85,15 @@ namespace TAF.Tests
 				workspace.Configuration("Main", "<BugList>Bugs.xls</BugList>");
 				workspace.Workbook("Bugs.xls", "Bugs$", "TestCaseID, BugID, FailureReason, KnownIssue, Comment, Status",
 					"1\tBUG-1\t'a' differs from 'b'\tYes\t\t", "2\tBUG-2\t'c' differs\tNo\tSeen twice\tOpen");
-				workspace.Scenario("Bugs.xls", "Application\tApp",
+				workspace.Scenario("Checks.xls", "Application\tApp",
 					"TestCase\tKnown\t1", "Verify\tX\ta\tb",
 					"TestCase\tRelated\t2", "Verify\tY\tc\td");
-				workspace.Suite("Suite.xls", "Main\tBugs.xls");
+				workspace.Suite("Suite.xls", "Main\tChecks.xls");
 				workspace.Write("TAF.exe.config", workspace.Read("TAF.exe-sample.config").Replace("<value>{0}</value>", "<value>https://bugs.example/{0}</value>"));
 
 				Assert.Equal(1, workspace.Run("/TestSuite:Suite.xls"));
 
-				string report = workspace.Read("Test Results/1_TestResultsReport_Main_Bugs.htm");
+				string report = workspace.Read("Test Results/1_TestResultsReport_Main_Checks.htm");
 				Assert.Contains("<td class=\"KnownIssue\">Known Issue</td>", report);
 				Assert.Contains("<tr class=\"KnownIssue\">\n          <td>Known Issues</td>\n          <td>1</td>", report);
 				Assert.Contains("<td class=\"Failed\">Failed</td>", report);
