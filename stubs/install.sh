@@ -18,7 +18,6 @@ cat > /tmp/excel-odbc-driver.ini <<INI
 [Microsoft Excel Driver (*.xls)]
 Description=Stand-in for the Excel ODBC driver: SQLite files named *.xls
 Driver=$shim
-Setup=$shim
 INI
 odbcinst -u -d -n "Microsoft Excel Driver (*.xls)" >/dev/null 2>&1 || true
 odbcinst -i -d -f /tmp/excel-odbc-driver.ini >/dev/null
