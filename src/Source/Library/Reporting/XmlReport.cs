@@ -11,10 +11,11 @@ namespace TAF.Reporting
 	{
 		public void ArchivatePreviousResults(string testName, string resultsDirectory)
 		{
-			string previousReport = Path.Combine(GetDirectory(resultsDirectory), FileManager.TestResultXml);
+			string directory = GetDirectory(resultsDirectory);
+			string previousReport = Path.Combine(directory, FileManager.TestResultXml);
 			if (File.Exists(previousReport))
 			{
-				string archivedReport = FileManager.GetArchivedFileName(previousReport, GetDirectory(resultsDirectory));
+				string archivedReport = FileManager.GetArchivedFileName(previousReport, directory);
 				File.Delete(archivedReport);
 				File.Move(previousReport, archivedReport);
 			}

@@ -30,7 +30,7 @@ namespace TAF.Yaml
 
 		public TimeSpan Timeout
 		{
-			get { return TimeSpan.Parse("23:59:59"); }
+			get { return TimeSpan.Parse(Running.Timeout.DEFAULT); }
 		}
 
 		public void Dispose()
