@@ -140,19 +140,20 @@ namespace TAF.Translation
 
         private void CreateEmptyTestCasesFile(string testCasesFullFilename)
         {
-            if (File.Exists(templateFile))
+            if (templateFile != null)
             {
                 string templateFullFile = Path.Combine(directory, templateFile);
+                if (!File.Exists(templateFullFile))
+                {
+                    templateFullFile = templateFile;
+                }
                 if (File.Exists(templateFullFile))
                 {
                     File.Copy(templateFullFile, testCasesFullFilename);
                     return;
                 }
             }
-            else
-            {
-                File.WriteAllBytes(testCasesFullFilename, ManualTestCasesTemplates.Default);
-            }
+            File.WriteAllBytes(testCasesFullFilename, ManualTestCasesTemplates.Default);
         }
         
         private void EnsureTestCaseStarted()
