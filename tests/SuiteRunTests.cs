@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
+using TAF.Workflow;
 using Xunit;
 
 namespace TAF.Tests
@@ -31,6 +32,7 @@ namespace TAF.Tests
 				Assert.Contains("<testScenario name=\"Bad\" state=\"Failed\" report=\"2_TestResultsReport_Main_Bad.htm\"", suiteReport);
 				Assert.DoesNotContain("3_TestResultsReport", suiteReport);
 				Assert.True(File.Exists(workspace.PathTo("Test Results/TestResult.xsl")));
+				Assert.Equal(@"C:\Suites\Suite.xls", new CommandLineParser(@"/TestSuite:C:\Suites\Suite.xls").TestSuite);
 			}
 		}
 

@@ -50,7 +50,7 @@ namespace TAF.Workflow
 
         private void TryToParseTestSuite(string argument)
         {
-            Match match = Regex.Match(argument, "/(.+):(.+)");
+            Match match = Regex.Match(argument, "/(.+?):(.+)");
             if (match.Success)
             {
                 string name = match.Groups[1].Value;
