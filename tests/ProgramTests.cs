@@ -82,11 +82,12 @@ namespace TAF.Tests
 				workspace.Configuration("Main");
 				workspace.Scenario("Good.xls", "Application\tCalc", "TestCase\tAdds\t1", "Verify\tSum\t3\t3");
 				workspace.Suite("Nightly.xls", "Main\tGood.xls");
-				SetSettings(workspace, "TestSuite", "Nightly.xls", "TestResultsDirectory", "Nightly Results");
+				SetSettings(workspace, "TestSuite", "Nightly.xls", "TestResultsDirectory", workspace.PathTo("Nightly Results"));
 
 				Assert.Equal(0, workspace.Run());
 
 				Assert.Contains("<testSuite name=\"Nightly.xls\" status=\"Passed\"", workspace.Read("Nightly Results/TestResult.xml"));
+				Assert.True(File.Exists(workspace.PathTo("Nightly Results/1_TestResultsReport_Main_Good.htm")));
 			}
 		}
 

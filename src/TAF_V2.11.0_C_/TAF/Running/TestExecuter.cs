@@ -237,7 +237,7 @@ namespace TAF.Running
             {
                 TestResultsDirectory="Test Results";
             }
-            TestResultsDirectory = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + TestResultsDirectory;
+            TestResultsDirectory = Path.Combine(Directory.GetCurrentDirectory(), TestResultsDirectory);
             Directory.CreateDirectory(TestResultsDirectory);  
 
             ReportFileName = TestResultsDirectory + Path.DirectorySeparatorChar + 
