@@ -77,6 +77,21 @@ namespace TAF.Tests
 			string testCase = "TestCase\tLogs in\t1\t\t\t\t\n";
 			Assert.Equal(testCase + "App.Login\talice\t\t\t\t\t\n" + testCase + "App.Login\tbob\t\t\t\t\t\n" + testCase + "App.Login\talice\t\t\t\t\t\n",
 				executionList);
+
+			executionList = CreateExecutionList(new TestCasesRanges(),
+				Row("Application", "App"),
+				Row("Assign", "User", "alice"),
+				Row("TestCase", "Logs in", "1"),
+				Row("Load", "Row", "From table={User}"),
+				Row("Action", "Login", "{Row}"),
+				Row("Repeat", "TestCase", "2"),
+				Row("TestCase", "Logs out", "2"),
+				Row("Load", "Missing", "Table=Nowhere"),
+				Row("Action", "Logout"),
+				Row("Repeat", "TestCase", "2"));
+
+			string logsOut = "TestCase\tLogs out\t2\t\t\t\t\nApp.Logout\t\t\t\t\t\t\n";
+			Assert.Equal(testCase + "App.Login\talice\t\t\t\t\t\n" + testCase + "App.Login\talice\t\t\t\t\t\n" + logsOut + logsOut, executionList);
 		}
 
 		[Fact]

@@ -48,7 +48,7 @@ namespace TAF
         public Variables GetLoadedFields(string variableName)
         {
             Variables result = new Variables();
-            string variableValue = this[variableName];
+            string variableValue = ContainsKey(variableName) ? this[variableName] : null;
             if (variableValue != null)
             {
                 // returns ALL fields
@@ -225,7 +225,7 @@ namespace TAF
 
         public void ExtendLoaded(string loadedVariableName, int minRowCount)
         {
-            if (loadedVariableName == null)
+            if (loadedVariableName == null || !ContainsKey(loadedVariableName))
             {
                 return;
             }
@@ -242,7 +242,7 @@ namespace TAF
                     value += loadedVariable[fillCount] + ";";
                     rowsCount++;
                     fillCount++;
-                    if (fillCount == loadedVariable.Length - 1)
+                    if (fillCount >= loadedVariable.Length - 1)
                     {
                         fillCount = 0;
                     }
