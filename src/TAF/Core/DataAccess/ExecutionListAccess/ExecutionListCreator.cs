@@ -80,7 +80,10 @@ namespace TAF
 				sw.WriteLine(line);
 				sw.Close();
 			}
-			linesBuffer.Clear();
+			if (line != null || row.Keyword == "TestCase")
+			{
+				linesBuffer.Clear();
+			}
 		}
 
         private void ProcessAction(TestScenarioRow row, ref string line, ref string lineBeginning, ref TestScenarioRow preparedRow)
