@@ -146,10 +146,11 @@ namespace TAF.Tests
 			using (Workspace workspace = new Workspace())
 			{
 				workspace.Configuration("Main", "<AutomationToolParameters>run.log</AutomationToolParameters><DetailsLogFileName>run.log</DetailsLogFileName><FoldersToCopy>Screenshots</FoldersToCopy>");
-				workspace.Scenario("Good.xls", "Application\tCalc", "TestCase\tAdds\t1", "Verify\tSum\t3\t3");
+				workspace.Scenario("Good.xls", "Application\tCalc", "TestCase\tAdds\t1", "Verify\tSum\t3\t3", "Verify\tShots\t[Screenshots/shot.png]\t[Screenshots/other.png]");
 				workspace.Suite("Suite.xls", "Main\tGood.xls");
 				Directory.CreateDirectory(workspace.PathTo("Screenshots"));
 				workspace.Write("Screenshots/shot.png", "image");
+				workspace.Write("Screenshots/other.png", "image");
 
 				workspace.Run("/TestSuite:Suite.xls");
 
@@ -158,6 +159,8 @@ namespace TAF.Tests
 				Assert.Equal("image", workspace.Read("Test Results/Screenshots/shot.png"));
 				Assert.False(Directory.Exists(workspace.PathTo("Screenshots")));
 				Assert.False(Directory.Exists(workspace.PathTo("OldReports")));
+				Assert.Contains("'<a href=\"Screenshots/shot.png\">Screenshots/shot.png</a>' differs from '<a href=\"Screenshots/other.png\">Screenshots/other.png</a>'",
+					workspace.Read("Test Results/1_TestResultsReport_Main_Good.htm"));
 
 				workspace.Run("/TestSuite:Suite.xls");
 

@@ -267,7 +267,7 @@ namespace TAF.Reporting
 			{
 				string prevDir = Directory.GetCurrentDirectory();
 				Directory.SetCurrentDirectory(ReportDirectory);
-				var matchesInsideTest = Regex.Matches(str, @"\[(.*)\]");
+				var matchesInsideTest = Regex.Matches(str, @"\[(.*?)\]");
 				foreach (Match fileToAttach in matchesInsideTest)
 				{
 					var filename = fileToAttach.Groups[1].Value;
