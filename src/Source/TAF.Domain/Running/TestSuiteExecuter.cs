@@ -34,6 +34,7 @@ namespace TAF.Running
             DateTime suiteStartTime = DateTime.Now;
             Log.Event("Test suite '{0}' execution started", testSuite.Filename);
             testSuite.Status = ExecutionStatus.NotExecuted;
+            testsExecutionStatus.Clear();
 
             try
             {
@@ -62,7 +63,10 @@ namespace TAF.Running
             
             testsExecutionStatus.Add(status);
             
-            suiteReport.CreateTestSuiteReport(testSuite, TestResultsDirectory);
+            if (suiteReport != null)
+            {
+                suiteReport.CreateTestSuiteReport(testSuite, TestResultsDirectory);
+            }
         }
 
         private void ExecuteAllTests()
