@@ -16,11 +16,11 @@ namespace TAF.Running
 		private struct PROCESS_BASIC_INFORMATION
 		{
 			public int ExitStatus;
-			public int PebBaseAddress;
-			public int AffinityMask;
+			public IntPtr PebBaseAddress;
+			public IntPtr AffinityMask;
 			public int BasePriority;
-			public uint UniqueProcessId;
-			public uint InheritedFromUniqueProcessId;
+			public UIntPtr UniqueProcessId;
+			public UIntPtr InheritedFromUniqueProcessId;
 		}
 
 		/// <summary>
@@ -77,13 +77,17 @@ namespace TAF.Running
 				{
 					NtQueryInformationProcess(currentProcesses[i].Handle, 0, ref pbi,
 						(uint) Marshal.SizeOf(pbi), out bytesWritten);
-					if (pbi.InheritedFromUniqueProcessId == pID)
+					if (pbi.InheritedFromUniqueProcessId.ToUInt64() == pID)
 					{
 						TerminateProcessTree(currentProcesses[i], exitCode, pName);
 					}
 				}
 				catch (Exception)
 				{
+				}
+				finally
+				{
+					currentProcesses[i].Dispose();
 				}
 			}
 
