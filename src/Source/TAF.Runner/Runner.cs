@@ -16,7 +16,10 @@ namespace TAF.Running
             try
             {
                 Log.Event("Start executing command '{0}' and wait for exit process.", command);
-                Process.Start(command).WaitForExit();
+                using (Process process = Process.Start(command))
+                {
+                    process.WaitForExit();
+                }
                 Log.Event("End of waiting process '{0}' for exit.", command);
             }
             catch(Exception e)
@@ -38,21 +41,22 @@ namespace TAF.Running
             {
                 Log.Event("Automation tool '{0}' has been started with parameters '{1}'",
                     automationTool, startParameters);
-                Process process = Process.Start(automationTool, startParameters);
-
-                int executionTime = timeout.GetAcceptableExecutionMilliseconds();
-                if (!process.WaitForExit(executionTime))
+                using (Process process = Process.Start(automationTool, startParameters))
                 {
-                    Log.Event(timeout.MessageBeforeAbort);
-                    if (timeout.KillChildren)
+                    int executionTime = timeout.GetAcceptableExecutionMilliseconds();
+                    if (!process.WaitForExit(executionTime))
                     {
-                        ProcessTerminator.KillFamily(process);
+                        Log.Event(timeout.MessageBeforeAbort);
+                        if (timeout.KillChildren)
+                        {
+                            ProcessTerminator.KillFamily(process);
+                        }
+                        else
+                        {
+                            process.Kill();
+                        }
+                        return ToolExecutionStatus.Aborted;
                     }
-                    else
-                    {
-                        process.Kill();
-                    }
-                    return ToolExecutionStatus.Aborted;
                 }
                 Log.Event("Automation tool was closed");
                 return ToolExecutionStatus.Finished;

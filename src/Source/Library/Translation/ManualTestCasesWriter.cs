@@ -53,9 +53,11 @@ namespace TAF.Translation
 			{
 				try
 				{
-					IDbCommand command = connection.CreateCommand();	
-					command.CommandText = GetInsertCommandText(testCase);
-					command.ExecuteNonQuery();
+					using (IDbCommand command = connection.CreateCommand())
+					{
+						command.CommandText = GetInsertCommandText(testCase);
+						command.ExecuteNonQuery();
+					}
 					return true;
 				}
 				catch(System.Exception e)

@@ -29,6 +29,8 @@ namespace TAF.Readers
                             bugInfoList.Add(bugInfo);
                         }
                     }
+                    reader.Close();
+                    command.Dispose();
                     return bugInfoList.Count == 0 ? null : bugInfoList.ToArray();
                 }
                 catch (OdbcException exception)
