@@ -39,7 +39,7 @@ namespace TAF
 			FileInfo file = new FileInfo(originalFileName);
 			string archiveDirectory = PathToArchiveDirectory(resultsDirectory);
 			Directory.CreateDirectory(archiveDirectory);
-			return archiveDirectory + Path.DirectorySeparatorChar + file.Name.Replace(file.Extension, "_") + timeStamp + file.Extension;
+			return archiveDirectory + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(file.Name) + "_" + timeStamp + file.Extension;
 		}
 
 		private static string PathToArchiveDirectory(string resultsDirectory)

@@ -76,7 +76,7 @@ namespace TAF {
 		
 		public override int GetHashCode ()
 		{
-			return base.GetHashCode();
+			return (TestName + "|" + TestResultsReportFile).GetHashCode();
 		}
 		#endregion
 	}

@@ -147,7 +147,7 @@ namespace TAF
             {
                 from = 0;
             }
-            selectedRows.RemoveRange(0, from);
+            selectedRows.RemoveRange(0, System.Math.Min(from, selectedRows.Count));
             string inRange = "";
             foreach (string s in selectedRows)
             {

@@ -92,7 +92,7 @@ namespace TAF.Translation
 			{
 				string manualStep;
 				string dataCondition = "";
-				for (int i = 0; i < data.Length - 1; i ++)
+				for (int i = 0; i < data.Length; i ++)
 				{
 					dataCondition += data[i];
 				}

@@ -68,7 +68,7 @@ namespace TAF.Running
                 if (testInfo.ScenarioName != "")
                 {
                     FileInfo file = new FileInfo(testInfo.ScenarioName);
-                    TestName = file.Name.Replace(".xls", "");
+                    TestName = Path.GetFileNameWithoutExtension(file.Name);
                 }
                 DefineFileNames(CreatePostfix(testInfo), testInfo.SequenceNumber);
                 return true;
@@ -318,7 +318,7 @@ namespace TAF.Running
             line.Keyword = "TestScenario";
 
             FileInfo fileInfo = new FileInfo(testScenarioFileName);                      
-            line.Name = fileInfo.Name.Remove(fileInfo.Name.Length - 4);
+            line.Name = Path.GetFileNameWithoutExtension(fileInfo.Name);
             
             line.Comment = "Read new test scenario file";
             creator.AddRow(line);                       
@@ -375,7 +375,7 @@ namespace TAF.Running
                     if (leftConstants.StartsWith("\""))
                     {
                         int closingQuote = leftConstants.IndexOf('\"', 1);
-                        if (closingQuote > 1)
+                        if (closingQuote > 0)
                         {
                             value = leftConstants.Substring(1, closingQuote - 1);                        
                             leftConstants = leftConstants.Substring(closingQuote + 1);
@@ -389,7 +389,7 @@ namespace TAF.Running
                     else
                     {
                         int spaceInd = leftConstants.IndexOf(' ');
-                        if (spaceInd > 0)
+                        if (spaceInd >= 0)
                         {
                             value = leftConstants.Substring(0, spaceInd);                        
                             leftConstants = leftConstants.Substring(spaceInd + 1);

@@ -120,7 +120,7 @@ namespace TAF.Utilities
 				{
 					if (result == null)
 						result = new StringCollection();
-					else
+					if (word.Length > 0)
 						result.Add(word.ToString());
 					word = new StringBuilder();
 				}
