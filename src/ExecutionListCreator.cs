@@ -399,7 +399,7 @@ namespace TAF
 
 		public void LoadVariableFromTable(string variableName, string definition)
 		{
-			string tableName = "Default$";
+			string tableName = Readers.TestDataPool.DEFAULT_TABLE;
 			if(definition != string.Empty)
 			{
 				if (definition.Contains("="))

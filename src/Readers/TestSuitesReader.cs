@@ -87,7 +87,7 @@ namespace TAF.Readers
 
 		public TimeSpan Timeout
 		{
-			get { return TimeSpan.Parse("23:59:59"); }
+			get { return TimeSpan.Parse(Running.Timeout.DEFAULT); }
 		}
 	}
 }

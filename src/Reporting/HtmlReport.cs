@@ -149,11 +149,11 @@ namespace TAF.Reporting
 					
 					string clazz = null; // hardcoded: if metric is KnownIssue or NotExecuted it will be drawn in special color
 					switch (key) {
-						case "Known Issues": clazz = "KnownIssue"; break;
-						case "Not Executed": clazz = "NotExecuted"; break;
-						case "Errors": clazz = "Error"; break;
-						case "Failed": clazz = "Failed"; break;
-						case "Passed": clazz = "Passed"; break;
+						case Metrics.KnownIssues: clazz = "KnownIssue"; break;
+						case Metrics.NotExecuted: clazz = "NotExecuted"; break;
+						case Metrics.Errors: clazz = "Error"; break;
+						case Metrics.Failed: clazz = "Failed"; break;
+						case Metrics.Passed: clazz = "Passed"; break;
 						default: break;
 					}
 					if (clazz != null)

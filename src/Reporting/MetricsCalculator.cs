@@ -83,12 +83,12 @@ namespace TAF.Reporting
 				executed = 0;
 		
             Metrics reportMetrics = new Metrics(); 
-            reportMetrics["Passed"] = passedCount;
-            reportMetrics["Failed"] = failedCount;
-            reportMetrics["Errors"] = errorCount;
-            reportMetrics["Known Issues"] = knownIssueCount;
-            reportMetrics["Not Executed"] = notExecutedCount;
-            reportMetrics["Total Test Cases"] = totalTestCasesCount;
+            reportMetrics[Metrics.Passed] = passedCount;
+            reportMetrics[Metrics.Failed] = failedCount;
+            reportMetrics[Metrics.Errors] = errorCount;
+            reportMetrics[Metrics.KnownIssues] = knownIssueCount;
+            reportMetrics[Metrics.NotExecuted] = notExecutedCount;
+            reportMetrics[Metrics.TotalTestCases] = totalTestCasesCount;
             reportMetrics["(Passed+Known Issues)/Executed percent"] = TAF.Utilities.Utils.ToPercent(successPercentage);
             reportMetrics["Executed/Total percent"] = TAF.Utilities.Utils.ToPercent(executed);
             return reportMetrics;
@@ -112,24 +112,24 @@ namespace TAF.Reporting
 
 		public static ExecutionStatus TestCaseStatus(Metrics metrics)
 		{
-			if (!metrics.ContainsKey("Total Test Cases"))
+			if (!metrics.ContainsKey(Metrics.TotalTestCases))
 				return ExecutionStatus.NotExecuted;
 			try {
-				int notExecuted = (int)metrics["Not Executed"];
+				int notExecuted = (int)metrics[Metrics.NotExecuted];
 				if (notExecuted > 0)
 					return ExecutionStatus.NotExecuted;
 			} catch (Exception e) {
 				Log.Exception(e);
 			}
 			try {
-				int failed = (int)metrics["Failed"];
+				int failed = (int)metrics[Metrics.Failed];
 				if (failed > 0)
 					return ExecutionStatus.Failed;
 			} catch (Exception e) {
 				Log.Exception(e);
 			}
 			try {
-				int error = (int)metrics["Errors"];
+				int error = (int)metrics[Metrics.Errors];
 				if (error > 0)
 					return ExecutionStatus.Error;
 			} catch (Exception e) {

@@ -235,14 +235,14 @@ namespace TAF.Running
 
             if (TestResultsDirectory=="")
             {
-                TestResultsDirectory="Test Results";
+                TestResultsDirectory=FileManager.DefaultReportDirectory;
             }
             TestResultsDirectory = Path.Combine(Directory.GetCurrentDirectory(), TestResultsDirectory);
             Directory.CreateDirectory(TestResultsDirectory);  
 
             ReportFileName = TestResultsDirectory + Path.DirectorySeparatorChar + 
-                FileManager.AddTestNumberToFileName(SequenceNumber, "TestResultsReport") + postfix +  ".htm";          
-            ExecutionListFileName = WorkingDirectory + Path.DirectorySeparatorChar + "ExecutionList.txt";
+                FileManager.AddTestNumberToFileName(SequenceNumber, FileManager.HtmlReportPrefix) + postfix +  ".htm";          
+            ExecutionListFileName = WorkingDirectory + Path.DirectorySeparatorChar + FileManager.ExecutionList;
         }
 
         public void CreateExecutionList(string testScenarioFileName, string executionListFile)
@@ -255,7 +255,7 @@ namespace TAF.Running
             AddConstantsAsAssigns(creator);
             AddTestScenarioLine(testScenarioFileName, creator);
 
-            string variablesFile = executionListFile.Replace("ExecutionList.txt", "Variables.txt");                          
+            string variablesFile = executionListFile.Replace(FileManager.ExecutionList, FileManager.Variables);                          
             creator.Variables.LoadFromFile(variablesFile);
 
             TestScenarioReader reader = TestScenarioReader.Create(testScenarioFileName);

@@ -39,7 +39,7 @@ namespace TAF.Workflow
 
                 if (argument.ToUpper() == DeleteVariablesParameterName)
                 {
-                    File.Delete("Variables.txt");
+                    File.Delete(FileManager.Variables);
                 }
 
                 TryToParseTestSuite(argument);

@@ -81,9 +81,9 @@ namespace TAF.Workflow
         #region Internal
         static void CreateLogs()
         {
-            Log.ApplicationErrorsWriter = new StreamWriter("TAF-errors.log", true);
-            Log.EventWriter = new StreamWriter("TAF-info.log", true);
-            Log.TestScenarioErrorsWriter = new StreamWriter("TAF-scenario-errors.log");
+            Log.ApplicationErrorsWriter = new StreamWriter(FileManager.TAFErrorsLog, true);
+            Log.EventWriter = new StreamWriter(FileManager.TAFEventsLog, true);
+            Log.TestScenarioErrorsWriter = new StreamWriter(FileManager.TAFScenarioErrorsLog);
         }
 
         public static void CheckTafExeConfig()

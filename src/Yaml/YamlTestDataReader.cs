@@ -48,7 +48,7 @@ namespace TAF.Yaml
             if (line.Contains(":") && line.Length > 1)
             {
                 String[] splitedString = line.Split(new char[] { ':' }, 2);
-                return splitedString[0].Trim() != "" ? string.Format("{0}={1}[separator]", splitedString[0].Trim(), splitedString[1].Trim()) : "";
+                return splitedString[0].Trim() != "" ? string.Format("{0}={1}", splitedString[0].Trim(), splitedString[1].Trim()) + Variables.VARIABLES_SEPARATOR : "";
             }
             return "";
         }
