@@ -101,7 +101,7 @@ namespace TAF
 		{
 			applicationName = row.Name.Replace(" ", "");
 			string command;
-			if ((row.Data[0] != ""))
+			if (row.Data[0] != "")
 			{
 				command = row.Data[0];
 			}
@@ -110,7 +110,7 @@ namespace TAF
 				command = "''";
 			}
 			string appString = applicationName + ": " + command;
-            if (!Applications.Contains(appString + ""))
+            if (!Applications.Contains(appString))
             {
                 Applications.Add(appString);
             }
@@ -345,7 +345,6 @@ namespace TAF
 		private void ProcessTestGroup(TestScenarioRow row, ref string line, ref TestScenarioRow preparedRow)
 		{
 			line = string.Format("{0}\t{1}\t\t\t\t\t{2}", row.Keyword, preparedRow.Name, preparedRow.Comment);
-			CurrentTestGroupRow = CurrentRow;
 			ArrayRows[CurrentRow] = row;
 			CurrentTestGroupRow = CurrentRow;
 			CurrentRow++;
@@ -385,7 +384,7 @@ namespace TAF
 			string lineBeginning)
 		{
 			string lineTemplate = lineBeginning + "\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}";
-			string line = string.Format(lineTemplate,
+			return string.Format(lineTemplate,
 				applicationName,
 				row.Name,
 				preparedRow.Data[0],
@@ -394,7 +393,6 @@ namespace TAF
 				preparedRow.Data[3],
 				preparedRow.Data[4],
 				preparedRow.Comment);
-			return line;
 		}
 
 		public void LoadVariableFromTable(string variableName, string definition)
@@ -429,7 +427,7 @@ namespace TAF
 				{
 					bool inProcess = false;
 					int i = 0;
-					for (; !(inProcess); )
+					while (!inProcess)
 					{
 						string str = TestDataPool.ReadTable(tableName, i);
 						if (str != null) 
@@ -441,7 +439,7 @@ namespace TAF
 							Log.Error("Cannot load data from table '{0}'", tableName);
 							inProcess = true;
 						}
-						if (!(inProcess))
+						if (!inProcess)
 						{
 							i++;
 						}
@@ -497,8 +495,7 @@ namespace TAF
 		public void AddAssign(string constantName, string constantValue)
 		{
 			StreamWriter sw = new StreamWriter(this.fileName, true);
-			string line;
-			line = "Assign\t" + constantName + "\t" + constantValue + "\t";
+			string line = "Assign\t" + constantName + "\t" + constantValue + "\t";
 			sw.WriteLine(line);
 			sw.Close();
 		}

@@ -48,7 +48,7 @@ namespace TAF.Readers
 
 		public override bool IsLoaded
 		{
-			get { return (!(this.reader == null)); }
+			get { return this.reader != null; }
 		}
 	
 		public TestInfo ReadRow()

@@ -54,14 +54,14 @@ namespace TAF.Reporting
                     }
                     else
                     {
-                        m[s] = (int)m1[s];
+                        m[s] = m1[s];
                     }
                 }
                 foreach (string s in m2.Keys)
                 {
-                    if (!(m.ContainsKey(s)))
+                    if (!m.ContainsKey(s))
                     {
-                        m[s] = (int)m2[s];
+                        m[s] = m2[s];
                     }
                 }
                 represent = m;

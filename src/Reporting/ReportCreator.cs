@@ -109,8 +109,7 @@ namespace TAF.Reporting
 			if (testResultsSummary != null)
 			{
 				MetricsCalculator calculator = new MetricsCalculator(testResultsSummary);
-				Metrics metrics = calculator.ComputeMetrics(bugInfoProvider);
-				return metrics;
+				return calculator.ComputeMetrics(bugInfoProvider);
 			}
 			return new Metrics();
 		}

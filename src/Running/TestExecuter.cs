@@ -265,8 +265,7 @@ namespace TAF.Running
             {
                 Log.Event("Manual Test Cases creation has been started");
                 ManualTestCases.Directory = manualTestsDirectory;
-                string manualTestCasesTemplate = Parameters["ManualTestCasesTemplate"];
-                ManualTestCases.TemplateFile = manualTestCasesTemplate; 
+                ManualTestCases.TemplateFile = Parameters["ManualTestCasesTemplate"];
 
                 ManualTestCases.Create(testScenarioFileName);
 

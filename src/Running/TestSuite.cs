@@ -39,8 +39,7 @@ namespace TAF.Running
 
         public static TestSuite Load(string filename)
         {
-            TestSuite testSuite = new TestSuite(filename);
-            return testSuite;
+            return new TestSuite(filename);
         }
 
         public TimeSpan ExecutionTime

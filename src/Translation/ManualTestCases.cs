@@ -125,9 +125,8 @@ namespace TAF.Translation
         public string GetManualTestCasesFileName(string testScenarioFile)
         {
             FileInfo info = new FileInfo(testScenarioFile);
-            string manualFile = info.Name.Remove(info.Name.LastIndexOf(info.Extension)) +
+            return info.Name.Remove(info.Name.LastIndexOf(info.Extension)) +
                 "(manual)" + info.Extension;
-            return manualFile;
         }
 
         public void Dispose()

@@ -162,7 +162,7 @@ namespace TAF.Utilities
 
 		public static string RemoveCapitalizeInWord(string word)
 		{
-			if ((word.Length >= 2 && IsUpperCase(word[0]) && IsUpperCase(word[1])))
+			if (word.Length >= 2 && IsUpperCase(word[0]) && IsUpperCase(word[1]))
 				return word;
 			else {
 				return LowerFirstLetter(word);

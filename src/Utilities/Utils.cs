@@ -58,7 +58,7 @@ namespace TAF.Utilities
 			if (input != null)
 			{
 				Match match = Regex.Match(input, @"""([^""]*)""");
-				if (match.Success == true) 
+				if (match.Success) 
 				{
 					var replaceThis = match.Value;
 					var replaceThisStartIndex = input.IndexOf(replaceThis);
@@ -189,8 +189,7 @@ namespace TAF.Utilities
 		{
 			int asciiCodeFirstLetter = 97;
 			int asciiCodeLetter = asciiCodeFirstLetter + random.Next(26);
-			char result = (char)asciiCodeLetter;
-			return result;
+			return (char)asciiCodeLetter;
 		}
 		
 		public static int GetTimeInMilliseconds(string time)

@@ -74,7 +74,7 @@ namespace TAF.Workflow
                     Log.CloseWriters();
                 }
             }
-            return ((int)testStatus);
+            return (int)testStatus;
         }
         #endregion
 

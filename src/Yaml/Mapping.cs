@@ -38,7 +38,7 @@ namespace TAF.Yaml
 		public static bool IsPair(string line)
 		{
 			return line != null 
-				&& Sequence.IsSequence(line) == false
+				&& !Sequence.IsSequence(line)
 				&& Regex.IsMatch(line, Mapping.keyValueRegexp);				
 		}
 
