@@ -425,21 +425,21 @@ namespace TAF
 			{
 				if (TestDataPool != null)
 				{
-					bool inProcess = false;
+					bool finished = false;
 					int i = 0;
-					while (!inProcess)
+					while (!finished)
 					{
 						string str = TestDataPool.ReadTable(tableName, i);
 						if (str != null) 
 						{
-							inProcess = Variables.AddLoadedVariable(variableName, str);
+							finished = Variables.AddLoadedVariable(variableName, str);
 						}
 						else
 						{ 
 							Log.Error("Cannot load data from table '{0}'", tableName);
-							inProcess = true;
+							finished = true;
 						}
-						if (!inProcess)
+						if (!finished)
 						{
 							i++;
 						}

@@ -62,8 +62,8 @@ namespace TAF {
 			}
 			if (detailedLog != null && detailedLog != "")
 			{
-				FileInfo reportFile = new FileInfo(detailedLog);
-				detailedLog = reportFile.Name;
+				FileInfo logFile = new FileInfo(detailedLog);
+				detailedLog = logFile.Name;
 			}
 			
 			return new TestResultInfo(testName, testMetrics, testStatus, reportName, detailedLog, testResultsSummary);

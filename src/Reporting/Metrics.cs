@@ -15,18 +15,18 @@ namespace TAF.Reporting
 
         public void Save(string filename)
         {
-            StreamWriter FILE = File.CreateText(filename);
-            FILE.WriteLine("Metric\tValue");
+            StreamWriter writer = File.CreateText(filename);
+            writer.WriteLine("Metric\tValue");
             foreach (string s in Keys)
             {
-                FILE.WriteLine("{0}:\t{1}", s, this[s]);
+                writer.WriteLine("{0}:\t{1}", s, this[s]);
             }
-            FILE.Close();
+            writer.Close();
         }
 
         public static Metrics operator +(Metrics left, Metrics right)
         {
-            Metrics represent;
+            Metrics sum;
             try
             {
                 Metrics m1 = new Metrics();
@@ -64,13 +64,13 @@ namespace TAF.Reporting
                         m[s] = m2[s];
                     }
                 }
-                represent = m;
+                sum = m;
             }
             catch(Exception)
             {
-                represent = null;
+                sum = null;
             }
-            return represent;
+            return sum;
         }
 
         /// <summary>

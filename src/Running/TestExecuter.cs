@@ -352,9 +352,9 @@ namespace TAF.Running
             if (testData != null)
             {
                 string[] includedWorkbookNames = Utils.Split(testData);
-                foreach (string includedWookbookName in includedWorkbookNames)
+                foreach (string includedWorkbookName in includedWorkbookNames)
                 {
-                    testDataPool.Add(includedWookbookName);
+                    testDataPool.Add(includedWorkbookName);
                 }
             }            
         }

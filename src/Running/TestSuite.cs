@@ -117,8 +117,8 @@ namespace TAF.Running
         // Executes test suite
         public virtual ExecutionStatus Execute(string testResultsDirectory)
         {
-            TestSuiteExecuter testSuite = new TestSuiteExecuter(this, testResultsDirectory);
-            return testSuite.Execute();
+            TestSuiteExecuter executer = new TestSuiteExecuter(this, testResultsDirectory);
+            return executer.Execute();
         }
 
         public ExecutionStatus CalculateExecutionStatus(List<ExecutionStatus> testsExecutionStatus)

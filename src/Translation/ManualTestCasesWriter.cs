@@ -88,8 +88,8 @@ namespace TAF.Translation
 		public string GetInsertCommandText(ManualTestCaseInfo testCase)
 		{
 			TestCaseInfoForSQL testCaseForSql = new TestCaseInfoForSQL(testCase);
-			string insertClause1 = "INSERT INTO [Test Cases$] (ID,[Requirement ID],Application,Screen,Description,Steps,[Expected Results],Status,Comments) VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}')";
-			return string.Format(insertClause1, testCaseForSql.ID, testCaseForSql.RequirementID, testCaseForSql.Application, testCaseForSql.Screen, testCaseForSql.Description, testCaseForSql.Steps, testCaseForSql.ExpectedResults, testCaseForSql.Status, testCaseForSql.Comments);
+			string insertClause = "INSERT INTO [Test Cases$] (ID,[Requirement ID],Application,Screen,Description,Steps,[Expected Results],Status,Comments) VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}')";
+			return string.Format(insertClause, testCaseForSql.ID, testCaseForSql.RequirementID, testCaseForSql.Application, testCaseForSql.Screen, testCaseForSql.Description, testCaseForSql.Steps, testCaseForSql.ExpectedResults, testCaseForSql.Status, testCaseForSql.Comments);
 		}
 
 	}

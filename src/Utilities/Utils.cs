@@ -150,9 +150,9 @@ namespace TAF.Utilities
 			}
 
 			bool sharpAlreadyProcessed = ReplaceSharpsWithDigits(result);
-			bool bakAlreadyProcessed = ReplaceBaksWithUniqueLetters(result);
+			bool dollarAlreadyProcessed = ReplaceDollarsWithUniqueLetters(result);
 			
-			if (!sharpAlreadyProcessed && !bakAlreadyProcessed)
+			if (!sharpAlreadyProcessed && !dollarAlreadyProcessed)
 				result.Append(random.Next(DEFAULT_MAX_UNIQUE_VALUE));
 			return result.ToString();
 		}
@@ -169,7 +169,7 @@ namespace TAF.Utilities
 			return symbolAlreadyProcessed;
 		}
 
-		private static bool ReplaceBaksWithUniqueLetters(StringBuilder sb)
+		private static bool ReplaceDollarsWithUniqueLetters(StringBuilder sb)
 		{
 			bool symbolAlreadyProcessed = false;
 			for (int index = sb.ToString().IndexOf('$'); index >= 0; index = sb.ToString().IndexOf('$'))
